@@ -60,9 +60,9 @@ namespace GliderTell
         // Strip leading path and return filename only
         private string StripPath(string Filename)
         {
-            // LastIndexOf gives -1 when there is no backslash, so the whole string is kept.
-            // "Profiles\Mine.xml" gives "Mine.xml". Forward slashes are not split on.
-            return (Filename.Substring(Filename.LastIndexOf('\\') + 1));
+            // Splits on the host's separators: "Profiles/Mine.xml" gives "Mine.xml", and so does
+            // "Profiles\Mine.xml" on Windows. A bare name is kept.
+            return (Path.GetFileName(Filename));
         }
 
         #region Events
@@ -138,8 +138,8 @@ namespace GliderTell
             string Filename;
             foreach (string AddonPath in AddonPaths)
             {
-                // Keeps just the folder name after the last backslash.
-                Filename = AddonPath.Substring(AddonPath.LastIndexOf("\\") + 1);
+                // Keeps just the folder name, whichever separator the entry was joined with.
+                Filename = System.IO.Path.GetFileName(AddonPath);
 
                 // Skip blizzard built-in names
                 if (Filename.ToLower().StartsWith("blizzard_")) { continue; }
@@ -308,9 +308,9 @@ namespace GliderTell
 
             try
             {
-                // The trailing backslash stops a sibling folder such as "IncidentsX" from passing
+                // The trailing separator stops a sibling folder such as "IncidentsX" from passing
                 // the prefix test below.
-                string IncidentDir = Path.GetFullPath("Incidents").TrimEnd('\\') + "\\";
+                string IncidentDir = Path.GetFullPath("Incidents").TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
                 string Target = Path.GetFullPath(Path.Combine(IncidentDir, this.IncidentID + ".txt"));
                 // The ID comes from the server. A name that resolves outside Incidents, such as
                 // "..\x", writes nothing. Invalid path characters throw and are ignored below.
