@@ -94,11 +94,8 @@ namespace GliderTell.Tests
         {
             // Nothing listens at the proxy's port.
             WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + FreePort());
-            Form1 Form = Open();
 
-            using (Answer(DialogResult.OK)) { Find<Button>(Form, "FireIt").PerformClick(); WaitDone(Form); }
-
-            Assert.Equal("Exception during upload.", Find<Label>(Form, "LabelDone").Text);
+            Assert.Equal("Exception during upload.", Press(Open()));
         }
 
         [Fact]
@@ -166,24 +163,29 @@ namespace GliderTell.Tests
             return Timer;
         }
 
-        // Presses Upload, answers the box that tells the result and returns the incident ID.
-        private string Upload(Form1 Form)
+        // Presses Upload and pumps messages, so timer1 ticks, until the form shows the result; the
+        // box that tells it is answered. Returns what LabelDone says.
+        private string Press(Form1 Form)
         {
-            using (Answer(DialogResult.OK)) { Find<Button>(Form, "FireIt").PerformClick(); WaitDone(Form); }
-            string Done = Find<Label>(Form, "LabelDone").Text;
-            Assert.StartsWith("Upload complete, incident id: ", Done);
-            return Done.Substring("Upload complete, incident id: ".Length);
+            using (Answer(DialogResult.OK))
+            {
+                Find<Button>(Form, "FireIt").PerformClick();
+                DateTime Until = DateTime.Now.AddSeconds(30);
+                while (!Find<Label>(Form, "LabelDone").Visible && DateTime.Now < Until)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(10);
+                }
+            }
+            return Find<Label>(Form, "LabelDone").Text;
         }
 
-        // Pumps messages, so timer1 ticks, until the form shows the upload's result.
-        private static void WaitDone(Form1 Form)
+        // Uploads through the form and returns the incident ID it shows.
+        private string Upload(Form1 Form)
         {
-            DateTime Until = DateTime.Now.AddSeconds(30);
-            while (!Find<Label>(Form, "LabelDone").Visible && DateTime.Now < Until)
-            {
-                Application.DoEvents();
-                Thread.Sleep(10);
-            }
+            string Done = Press(Form);
+            Assert.StartsWith("Upload complete, incident id: ", Done);
+            return Done.Substring("Upload complete, incident id: ".Length);
         }
 
         // Starts the incident server stand-in from stubs/ and sends the uploads to it as a proxy.
