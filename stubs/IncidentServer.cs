@@ -59,8 +59,8 @@ namespace GliderTell.Stubs
                 return;
             }
 
-            // A new ID every time: one past the incidents already stored.
-            int ID = Directory.GetFiles(Folder).Length + 1;
+            // A new ID every time: the first number not yet stored.
+            int ID = 1;
             while (File.Exists(Path.Combine(Folder, ID + ".txt"))) { ID++; }
             File.WriteAllBytes(Path.Combine(Folder, ID + ".txt"), Body);
             Answer(Stream, "200 OK", ID.ToString());

@@ -9,7 +9,7 @@
 #include <stdlib.h>
 #include <string.h>
 
-/* The layout that ProcessHelper declares for PROCESSENTRY32. */
+// The layout that ProcessHelper declares for PROCESSENTRY32.
 typedef struct
 {
     uint32_t dwSize;
