@@ -15,7 +15,7 @@ namespace GliderTell
 {
     public partial class Form1 : Form
     {
-        private const string DEST_URL = "http://www.incidents.example/Incident.aspx";
+        private const string DEST_URL = "https://www.incidents.example/Incident.aspx";
 
         private Thread BG;
         private StringBuilder BigLog;
@@ -132,6 +132,7 @@ namespace GliderTell
             Path += @"Interface\AddOns"; 
 
             // Get directory.
+            if (!System.IO.Directory.Exists(Path)) { BigLog.Append("----- Could not get addon data, no add-on folder at " + Path + "\r\n\r\n"); return; }
             string[] AddonPaths = System.IO.Directory.GetDirectories(Path);
 
             // Build list of addon filenames
@@ -156,6 +157,7 @@ namespace GliderTell
 
             object Val = Key.GetValue("InstallPath");
             if (Val == null) { Key.Close(); return null; }
+            Key.Close();
             return Val.ToString();
         }
 
@@ -241,10 +243,12 @@ namespace GliderTell
         {
             // Interrupt only takes effect once the thread blocks or waits. Join can therefore hold
             // the close until the upload ends.
-            if (BG != null)
+            // UploadThread can set BG to null at any moment, so work on a copy.
+            Thread Worker = BG;
+            if (Worker != null)
             {
-                BG.Interrupt();
-                BG.Join();
+                Worker.Interrupt();
+                Worker.Join();
             }
         }
 
@@ -263,23 +267,27 @@ namespace GliderTell
 
             // Upload in chunks of 4096 bytes
             int CountUp = 0;
+            Stream Upload = Request.GetRequestStream();
             // Buffer is never empty here, because FireIt_Click refuses an empty log.
             while (CountUp < Buffer.Length)
             {
                 int Sending = Buffer.Length - CountUp;
                 if (Sending > 4096) { Sending = 4096; }
-                Request.GetRequestStream().Write(Buffer, CountUp, Sending);
+                Upload.Write(Buffer, CountUp, Sending);
                 // Computed before CountUp advances, so the loop never reports 100. For 10000 bytes
                 // it reports 0, 40, 81. The value 100 is set only after the reply is read and
                 // saved.
                 this.UploadPercent = (int)(100.0 * ((double)CountUp / (double)Buffer.Length));
                 CountUp += Sending;
             }
+            Upload.Close();
 
-            Response = Request.GetResponse();
-            StreamReader Reader = new StreamReader(Response.GetResponseStream());
-            string Answer = Reader.ReadToEnd();
-            Reader.Close();
+            string Answer;
+            using (Response = Request.GetResponse())
+            using (StreamReader Reader = new StreamReader(Response.GetResponseStream()))
+            {
+                Answer = Reader.ReadToEnd();
+            }
 
             // The whole response body becomes the incident ID. It is also used as the saved file
             // name.
@@ -359,7 +367,7 @@ namespace GliderTell
             public uint th32ParentProcessID;
             public Int32 pcPriClassBase;
             public uint dwFlags;
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
             public String szExeFile;
         };
 
@@ -378,14 +386,14 @@ namespace GliderTell
             // Take a snapshot of all running processes.
             IntPtr handle = GliderTell.ProcessHelper.CreateToolhelp32Snapshot(TH32CS_SNAPPROCESS, 0);
             // Throws rather than returning an empty list, so callers can tell "nothing running"
-            // from "could not check".
-            if (handle == IntPtr.Zero) { throw new Exception("CreateToolhelp32Snapshot failed!"); }
+            // from "could not check". Failure is INVALID_HANDLE_VALUE (-1), not zero.
+            if (handle == new IntPtr(-1)) { throw new Exception("CreateToolhelp32Snapshot failed!"); }
 
             ArrayList List = new ArrayList();
             PROCESSENTRY32 pe = new PROCESSENTRY32();
 
             // pe.dwSize must contain the length of the structure.
-            pe.dwSize = 296;
+            pe.dwSize = (uint)Marshal.SizeOf(typeof(PROCESSENTRY32));
 
             // Get process info for first running process.
             int result = GliderTell.ProcessHelper.Process32First(handle, ref pe);

@@ -9,7 +9,7 @@
 #include <stdlib.h>
 #include <string.h>
 
-// The layout that ProcessHelper declares for PROCESSENTRY32.
+// PROCESSENTRY32 as kernel32 lays it out, MAX_PATH (260) characters of name included.
 typedef struct
 {
     uint32_t dwSize;
@@ -21,7 +21,7 @@ typedef struct
     uint32_t th32ParentProcessID;
     int32_t pcPriClassBase;
     uint32_t dwFlags;
-    char szExeFile[256];
+    char szExeFile[260];
 } PROCESSENTRY32;
 
 typedef struct
@@ -34,7 +34,8 @@ typedef struct
 void *CreateToolhelp32Snapshot(uint32_t dwFlags, uint32_t th32ProcessID)
 {
     DIR *Proc = opendir("/proc");
-    if (Proc == NULL) { return NULL; }
+    // INVALID_HANDLE_VALUE, as the real function fails.
+    if (Proc == NULL) { return (void *)-1; }
 
     Snapshot *Snap = calloc(1, sizeof(Snapshot));
     size_t Capacity = 0;
@@ -70,7 +71,8 @@ void *CreateToolhelp32Snapshot(uint32_t dwFlags, uint32_t th32ProcessID)
 
 static int Fill(Snapshot *Snap, PROCESSENTRY32 *pe)
 {
-    if (Snap->Next >= Snap->Count) { return 0; }
+    // As the real functions do, refuse a caller whose structure is smaller than this one.
+    if (pe->dwSize < sizeof(PROCESSENTRY32) || Snap->Next >= Snap->Count) { return 0; }
     uint32_t Size = pe->dwSize;
     *pe = Snap->Entries[Snap->Next++];
     pe->dwSize = Size;

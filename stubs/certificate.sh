@@ -1,0 +1,12 @@
+#!/usr/bin/env bash
+# Part of the incident server stand-in: the program uploads by https to www.incidents.example, so
+# the stand-in needs a certificate for that name. This makes one once (stubs/incident.pfx, which
+# IncidentServer.exe loads, and stubs/incident.crt) and has Mono trust it for the user who runs it.
+set -euo pipefail
+cd "$(dirname "$0")"
+if [ ! -f incident.pfx ]; then
+    openssl req -x509 -newkey rsa:2048 -nodes -keyout incident.key -out incident.crt -days 3650 -subj /CN=www.incidents.example -addext subjectAltName=DNS:www.incidents.example -addext basicConstraints=critical,CA:FALSE
+    # Mono reads only the older PKCS#12 ciphers.
+    openssl pkcs12 -export -in incident.crt -inkey incident.key -out incident.pfx -passout pass: -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -macalg sha1
+fi
+cert-sync --quiet --user incident.crt
