@@ -156,8 +156,8 @@ namespace GliderTell
             if (Key == null) { return null; }
 
             object Val = Key.GetValue("InstallPath");
-            if (Val == null) { Key.Close(); return null; }
             Key.Close();
+            if (Val == null) { return null; }
             return Val.ToString();
         }
 
