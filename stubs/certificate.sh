@@ -1,7 +1,8 @@
 #!/usr/bin/env bash
 # Part of the incident server stand-in: the program uploads by https to www.incidents.example, so
 # the stand-in needs a certificate for that name. This makes one once (stubs/incident.pfx, which
-# IncidentServer.exe loads, and stubs/incident.crt) and has Mono trust it for the user who runs it.
+# IncidentServer.exe loads, and stubs/incident.crt) and has Mono's TLS trust it for the user who
+# runs it.
 set -euo pipefail
 cd "$(dirname "$0")"
 if [ ! -f incident.pfx ]; then
@@ -9,4 +10,9 @@ if [ ! -f incident.pfx ]; then
     # Mono reads only the older PKCS#12 ciphers.
     openssl pkcs12 -export -in incident.crt -inkey incident.key -out incident.pfx -passout pass: -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -macalg sha1
 fi
-cert-sync --quiet --user incident.crt
+# Mono's TLS reads this user's trusted certificates as PEM files named by subject hash. Adding the
+# file alone leaves every other trusted certificate as it was (cert-sync would drop all those not
+# in the file it is given).
+Trust=~/.config/.mono/new-certs/Trust
+mkdir -p "$Trust"
+cp incident.crt "$Trust/$(openssl x509 -in incident.crt -noout -subject_hash).0"
