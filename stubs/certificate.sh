@@ -10,9 +10,13 @@ if [ ! -f incident.pfx ]; then
     # Mono reads only the older PKCS#12 ciphers.
     openssl pkcs12 -export -in incident.crt -inkey incident.key -out incident.pfx -passout pass: -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -macalg sha1
 fi
-# Mono's TLS reads this user's trusted certificates as PEM files named by subject hash. Adding the
-# file alone leaves every other trusted certificate as it was (cert-sync would drop all those not
-# in the file it is given).
+# Mono's TLS reads this user's trusted certificates as PEM files named by subject hash, numbered
+# from .0 when several share a name. Adding the file alone leaves every other trusted certificate
+# as it was (cert-sync would drop all those not in the file it is given); another checkout's
+# certificate for the same name keeps its number.
 Trust=~/.config/.mono/new-certs/Trust
 mkdir -p "$Trust"
-cp incident.crt "$Trust/$(openssl x509 -in incident.crt -noout -subject_hash).0"
+Hash=$(openssl x509 -in incident.crt -noout -subject_hash)
+N=0
+while [ -f "$Trust/$Hash.$N" ] && ! cmp -s incident.crt "$Trust/$Hash.$N"; do N=$((N + 1)); done
+cp incident.crt "$Trust/$Hash.$N"
