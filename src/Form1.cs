@@ -384,7 +384,7 @@ namespace GliderTell
         public void Load()
         {
             // Take a snapshot of all running processes.
-            IntPtr handle = GliderTell.ProcessHelper.CreateToolhelp32Snapshot(TH32CS_SNAPPROCESS, 0);
+            IntPtr handle = CreateToolhelp32Snapshot(TH32CS_SNAPPROCESS, 0);
             // Throws rather than returning an empty list, so callers can tell "nothing running"
             // from "could not check". Failure is INVALID_HANDLE_VALUE (-1), not zero.
             if (handle == new IntPtr(-1)) { throw new Exception("CreateToolhelp32Snapshot failed!"); }
@@ -396,7 +396,7 @@ namespace GliderTell
             pe.dwSize = (uint)Marshal.SizeOf(typeof(PROCESSENTRY32));
 
             // Get process info for first running process.
-            int result = GliderTell.ProcessHelper.Process32First(handle, ref pe);
+            int result = Process32First(handle, ref pe);
 
             // Loop through them all.
             while (result != 0)
@@ -404,7 +404,7 @@ namespace GliderTell
                 ProcessEntry Entry = new ProcessEntry((int)pe.th32ProcessID, pe.szExeFile);
                 List.Add(Entry);
 
-                result = GliderTell.ProcessHelper.Process32Next(handle, ref pe);
+                result = Process32Next(handle, ref pe);
             }
 
             // Release handle of current process list.
