@@ -161,7 +161,7 @@ namespace GliderTell
             return Val.ToString();
         }
 
-        // Add this file's contents to Bigfile.
+        // Add this file's contents to BigLog.
         private void AddFile(string Filename)
         {
             // Every file gets a "----- name" header, even a missing or unreadable one, so the
@@ -277,7 +277,7 @@ namespace GliderTell
                 // Computed before CountUp advances, so the loop never reports 100. For 10000 bytes
                 // it reports 0, 40, 81. The value 100 is set only after the reply is read and
                 // saved.
-                this.UploadPercent = (int)(100.0 * ((double)CountUp / (double)Buffer.Length));
+                this.UploadPercent = (int)(100.0 * ((double)CountUp / Buffer.Length));
                 CountUp += Sending;
             }
             Upload.Close();
